@@ -1,0 +1,8 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace ConsoleAppFramework;
+
+internal interface IFilterFactory
+{
+    ConsoleAppFilter BuildFilter();
+}
