@@ -1,0 +1,104 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Cyrotix.EntityGenerator.Tests
+{
+    public class GeneratorRunTests : IDisposable
+    {
+        private const string RequiredOptions = "--entity-name Product --pluralized-entity-name Products --root-namespace Acme.Shop --db-context-name ShopDbContext --ef-core-namespace Acme.Shop.Data";
+
+        private static readonly string[] EntityFiles =
+        {
+            "Entities/Product.cs",
+            "DataTransformationObjects/Extensions/ProductMapper.cs",
+            "Repositories/Interfaces/IProductRepository.cs",
+            "Repositories/ProductRepository.cs",
+            "Services/Interfaces/IProductService.cs",
+            "Services/ProductService.cs",
+            "Domains/Interfaces/IProducts.cs",
+            "Domains/Products.cs"
+        };
+
+        private static readonly string[] CacheDomainFiles =
+        {
+            "CacheDomains/Interfaces/ICacheProducts.cs",
+            "CacheDomains/CacheProducts.cs"
+        };
+
+        private readonly string _folder = Directory.CreateTempSubdirectory("entity-generator-").FullName;
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        private (int ExitCode, string Output) Run(string arguments, string input = "")
+        {
+            var startInfo = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Cyrotix.EntityGenerator.dll")}\" {arguments}")
+            {
+                WorkingDirectory = _folder,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+
+            using var process = Process.Start(startInfo);
+            process.StandardInput.Write(input);
+            process.StandardInput.Close();
+            var error = process.StandardError.ReadToEndAsync();
+            var output = process.StandardOutput.ReadToEnd() + error.Result;
+            process.WaitForExit();
+            return (process.ExitCode, output);
+        }
+
+        private string Read(string relativePath) => File.ReadAllText(Path.Combine(_folder, relativePath));
+
+        private string ReadMe() =>
+            File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(_folder, ".entity-generator", "Product"), "ReadMe.md", SearchOption.AllDirectories)));
+
+        [Fact]
+        public void PlainRunWritesEveryFileButTheCacheDomainAndTheReadMe()
+        {
+            var (exitCode, output) = Run(RequiredOptions);
+
+            Assert.True(exitCode == 0, output);
+            Assert.All(EntityFiles, file => Assert.True(File.Exists(Path.Combine(_folder, file)), file));
+            Assert.All(CacheDomainFiles, file => Assert.False(File.Exists(Path.Combine(_folder, file)), file));
+            Assert.NotEmpty(ReadMe());
+        }
+
+        [Fact]
+        public void CacheDomainFlagWritesTheCacheDomainFiles()
+        {
+            var (exitCode, output) = Run(RequiredOptions + " --cache-domain");
+
+            Assert.True(exitCode == 0, output);
+            Assert.All(EntityFiles.Concat(CacheDomainFiles), file => Assert.True(File.Exists(Path.Combine(_folder, file)), file));
+        }
+
+        [Fact]
+        public void MissingRequiredOptionFailsAndNamesIt()
+        {
+            var (exitCode, output) = Run("--entity-name Product --pluralized-entity-name Products --root-namespace Acme.Shop --db-context-name ShopDbContext");
+
+            Assert.NotEqual(0, exitCode);
+            Assert.Contains("ef-core-namespace", output);
+            Assert.False(Directory.Exists(Path.Combine(_folder, "Entities")));
+        }
+
+        [Fact]
+        public void ExistingFileIsReplacedOnlyWhenTheAnswerIsYes()
+        {
+            Run(RequiredOptions);
+            var entityPath = Path.Combine(_folder, "Entities", "Product.cs");
+
+            foreach (var answer in new[] { "n\n", "" })
+            {
+                File.WriteAllText(entityPath, "kept");
+                var (_, output) = Run(RequiredOptions, answer);
+                Assert.Contains("Overwrite", output);
+                Assert.Equal("kept", File.ReadAllText(entityPath));
+            }
+
+            Run(RequiredOptions, "Yes\n");
+            Assert.NotEqual("kept", File.ReadAllText(entityPath));
+        }
+    }
+}
