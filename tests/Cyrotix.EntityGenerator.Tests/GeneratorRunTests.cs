@@ -61,16 +61,43 @@ namespace Cyrotix.EntityGenerator.Tests
             Assert.True(exitCode == 0, output);
             Assert.All(EntityFiles, file => Assert.True(File.Exists(Path.Combine(_folder, file)), file));
             Assert.All(CacheDomainFiles, file => Assert.False(File.Exists(Path.Combine(_folder, file)), file));
-            Assert.NotEmpty(ReadMe());
+
+            var entity = Read("Entities/Product.cs");
+            Assert.Contains("namespace Acme.Shop.Entities", entity);
+            Assert.Contains("public class Product \n", entity);
+            var mapper = Read("DataTransformationObjects/Extensions/ProductMapper.cs");
+            Assert.Contains("internal static partial class ProductMapper", mapper);
+            Assert.Contains("ToProductDtos(this IEnumerable<Product> products)", mapper);
+            Assert.Contains("if (products == null)", mapper);
+            var repository = Read("Repositories/ProductRepository.cs");
+            Assert.Contains("ProductRepository : DbContextRepositoryAllIncludingBase<Product>, IProductRepository", repository);
+            Assert.Contains("ShopDbContext shopDbContext) : base(shopDbContext)", repository);
+            Assert.Contains("ProductService : AsyncService<IProductRepository, Product>, IProductService", Read("Services/ProductService.cs"));
+            var domain = Read("Domains/Products.cs");
+            Assert.Contains("namespace Acme.Shop.Domains\n", domain);
+            Assert.Contains("public class Products : IProducts", domain);
+            Assert.Equal(2, domain.Split("product = new Product(productDto);").Length - 1);
+            Assert.Contains("return products.ToProductDtos();", domain);
+            Assert.Contains("public DbSet<Product> Products { get; set; }", ReadMe());
         }
 
         [Fact]
-        public void CacheDomainFlagWritesTheCacheDomainFiles()
+        public void AuditableTenantBasedCacheDomainRunWritesTheirVariants()
         {
-            var (exitCode, output) = Run(RequiredOptions + " --cache-domain");
+            var (exitCode, output) = Run(RequiredOptions + " --auditable --tenant-based --cache-domain");
 
             Assert.True(exitCode == 0, output);
-            Assert.All(EntityFiles.Concat(CacheDomainFiles), file => Assert.True(File.Exists(Path.Combine(_folder, file)), file));
+            Assert.Contains("public class Product : AuditableTenantIdBase<Guid>", Read("Entities/Product.cs"));
+            var repository = Read("Repositories/ProductRepository.cs");
+            Assert.Contains("ProductRepository : DbContextTenantRepositoryAllIncludingBase<Product>", repository);
+            Assert.Contains("ITenantIdResolver tenantIdResolver) : base(shopDbContext, tenantIdResolver)", repository);
+            var service = Read("Services/ProductService.cs");
+            Assert.Contains("ProductService : AsyncAuditableService<IProductRepository, Product, Guid>, IProductService", service);
+            Assert.Contains("AddOrUpdateAudit(model, userId, add);", service);
+            Assert.Contains("Task<ProductDto> AddAsync(ProductDto model, Guid userId);", Read("Domains/Interfaces/IProducts.cs"));
+            Assert.Contains("public interface ICacheProducts : IProducts", Read(CacheDomainFiles[0]));
+            Assert.Contains("public class CacheProducts : ICacheProducts", Read(CacheDomainFiles[1]));
+            Assert.Contains(".ForMember(dest => dest.CreatedBy, opt => opt.Ignore())", ReadMe());
         }
 
         [Fact]

@@ -29,6 +29,7 @@ namespace Cyrotix.EntityGenerator
         public string GetEntityRepositoryNamespaceName() => $"{RootNamespace}.Repositories";
         public string GetEntityRepositoryInterfaceNamespaceName() => $"{RootNamespace}.Repositories.Interfaces";
         public string GetEntityServicesInterfaceNamespaceName() => $"{RootNamespace}.Services.Interfaces";
+        public string GetEntityDomainNamespaceName() => $"{RootNamespace}.Domains";
         public string GetEntityDomainInterfaceNamespaceName() => $"{RootNamespace}.Domains.Interfaces";
         public string GetEntityCacheDomainInterfaceNamespaceName() => $"{RootNamespace}.CacheDomains.Interfaces";
     }

@@ -34,9 +34,9 @@ namespace {{namespaceName}}
             return {{entityVariableName}}.Mapperly{{entityName}}Dto();
         }
 
-        public static IEnumerable<{{entityName}}Dto> T{{entityName}}Dtos(this IEnumerable<{{entityName}}> {{plualizedEntityVariableName}})
+        public static IEnumerable<{{entityName}}Dto> To{{entityName}}Dtos(this IEnumerable<{{entityName}}> {{plualizedEntityVariableName}})
         {
-            if (locales == null) return Enumerable.Empty<{{entityName}}Dto>();
+            if ({{plualizedEntityVariableName}} == null) return Enumerable.Empty<{{entityName}}Dto>();
             return {{plualizedEntityVariableName}}.Select(x => x.To{{entityName}}Dto());
         }
     }

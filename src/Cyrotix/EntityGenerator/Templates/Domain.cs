@@ -40,7 +40,7 @@ namespace {{{{namespaceName}}}}
 
         public virtual async Task<{{{{entityName}}}}Dto> AddAsync({{{{entityName}}}}Dto {{{{entityNameLowerCaseFirstChar}}}}Dto{{{{ if auditable }}}}, Guid userId{{{{ end }}}})
         {{
-            var {{{{entityNameLowerCaseFirstChar}}}} = new ({{{{entityName}}}})({{{{entityNameLowerCaseFirstChar}}}}Dto);
+            var {{{{entityNameLowerCaseFirstChar}}}} = new {{{{entityName}}}}({{{{entityNameLowerCaseFirstChar}}}}Dto);
             if ({{{{entityNameLowerCaseFirstChar}}}}.{{{{entityName}}}}Id != default)
                 throw new RulesHttpException((int)HttpStatusCode.NotAcceptable, $""You are adding an {{{{entityName}}}} with an existing {{{{entityName}}}}Id '{{{{entityNameLowerCaseFirstChar}}}}.{{{{entityName}}}}Id'."");
 
@@ -58,7 +58,7 @@ namespace {{{{namespaceName}}}}
             if ({{{{entityNameLowerCaseFirstChar}}}} == null)
                 throw new RulesHttpException((int)HttpStatusCode.NotAcceptable, $""There is no {{{{entityNameLowerCaseFirstChar}}}} associated to {{{{entityNameLowerCaseFirstChar}}}}Dto.{{{{entityName}}}}Id."");
 
-            {{{{entityNameLowerCaseFirstChar}}}} = {{{{entityNameLowerCaseFirstChar}}}}.To{{{{entityName}}}}Dto();
+            {{{{entityNameLowerCaseFirstChar}}}} = new {{{{entityName}}}}({{{{entityNameLowerCaseFirstChar}}}}Dto);
 
             var output = await _{{{{entityNameLowerCaseFirstChar}}}}Service.ValidateAndInsertOrUpdateAsync({{{{entityNameLowerCaseFirstChar}}}}{{{{ if auditable }}}}, userId{{{{ end }}}});
             await _{{{{entityNameLowerCaseFirstChar}}}}Service.SaveChangesAsync();
@@ -87,7 +87,7 @@ namespace {{{{namespaceName}}}}
         public virtual async Task<IEnumerable<{{{{entityName}}}}Dto>> GetAllAsync()
         {{
             var {{{{entityNameLowerCaseFirstChar}}}}s = await _{{{{entityNameLowerCaseFirstChar}}}}Service.AllNoTrackingAsync();
-            return {{{{entityNameLowerCaseFirstChar}}}}.To{{{{entityName}}}}Dtos();
+            return {{{{entityNameLowerCaseFirstChar}}}}s.To{{{{entityName}}}}Dtos();
         }}
 
         public virtual async Task<DateTime?> GetLastModifiedDateAsync()
@@ -99,6 +99,7 @@ namespace {{{{namespaceName}}}}
 
                 var outputText = template.Render(new
                 {
+                    namespaceName = baseSettings.GetEntityDomainNamespaceName(),
                     entityNamespace = baseSettings.GetEntityNamespaceName(),
                     dtoNamespace = baseSettings.GetEntityDataTransformationObjectsNamespaceName(),
                     domainInterfaceNamespace = baseSettings.GetEntityDomainInterfaceNamespaceName(),
@@ -108,7 +109,7 @@ namespace {{{{namespaceName}}}}
                     pluralizedEntityName = baseSettings.PluralizedEntityName,
                     entityNameLowerCaseFirstChar = baseSettings.EntityName.FirstCharToLowerCase(),
                     auditable = baseSettings.Auditable
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 

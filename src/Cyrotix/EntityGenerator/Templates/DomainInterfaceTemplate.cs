@@ -36,7 +36,7 @@ namespace {{{{namespaceName}}}}
                     pluralizedEntityName = baseSettings.PluralizedEntityName,
                     entityName = baseSettings.EntityName,
                     auditable = baseSettings.Auditable,
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 

@@ -56,7 +56,7 @@ namespace {{namespaceName}}
                         (false, true) => ": TenantIdBase",
                         _ => ""
                     }
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 

@@ -52,7 +52,7 @@ namespace {{{{namespaceName}}}}
                     efCoreNamespace = baseSettings.EfCoreNamespace,
                     tenantBased = baseSettings.TenantBased,
                     baseClassName = baseSettings.TenantBased ? "DbContextTenantRepositoryAllIncludingBase" : "DbContextRepositoryAllIncludingBase"
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 

@@ -26,7 +26,7 @@ namespace {{{{namespaceName}}}}
                     entityNamespace = baseSettings.GetEntityNamespaceName(),
                     namespaceName = baseSettings.GetEntityRepositoryInterfaceNamespaceName(),
                     entityName = baseSettings.EntityName
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 

@@ -92,7 +92,7 @@ namespace {{{{namespaceName}}}}
                     efCoreNamespace = baseSettings.EfCoreNamespace,
                     baseClassName = baseSettings.Auditable ? $"AsyncAuditableService<I{baseSettings.EntityName}Repository, {baseSettings.EntityName}, Guid>, I{baseSettings.EntityName}Service" : $"AsyncService<I{baseSettings.EntityName}Repository, {baseSettings.EntityName}>, I{baseSettings.EntityName}Service",
                     auditable = baseSettings.Auditable
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 

@@ -34,7 +34,7 @@ namespace {{{{namespaceName}}}}
                     namespaceName = baseSettings.GetEntityServicesInterfaceNamespaceName(),
                     entityName = baseSettings.EntityName,
                     baseClass = $": {(baseSettings.Auditable ? "IAsyncAuditableService<" + baseSettings.EntityName + ", Guid>" : "IAsyncService<" + baseSettings.EntityName + ">")}"
-                });
+                }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
 
