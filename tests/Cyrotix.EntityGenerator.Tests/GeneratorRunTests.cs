@@ -78,7 +78,21 @@ namespace Cyrotix.EntityGenerator.Tests
             Assert.Contains("public class Products : IProducts", domain);
             Assert.Equal(2, domain.Split("product = new Product(productDto);").Length - 1);
             Assert.Contains("return products.ToProductDtos();", domain);
-            Assert.Contains("public DbSet<Product> Products { get; set; }", ReadMe());
+            var readMe = ReadMe();
+            Assert.Contains("public DbSet<Product> Products { get; set; }", readMe);
+            Assert.DoesNotContain("ICacheProducts", readMe);
+            Assert.DoesNotContain("await ProductService.", readMe);
+            Assert.All(new[]
+            {
+                "[HttpGet(\"{productId:guid}\")]",
+                "enabled: boolean\n",
+                "items: Array<T>\n\titem?: T\n",
+                "export type ProductState = BaseState<ProductDto> & {",
+                "\t})\n\tset(getNewState())\n}",
+                "loadingItem: true,\n\t\t\titem: undefined,",
+                "loadingItems: false,\n\t\t\titems: response.data,",
+                "export const actions = {\n"
+            }, snippet => Assert.Contains(snippet, readMe));
         }
 
         [Fact]
@@ -97,7 +111,10 @@ namespace Cyrotix.EntityGenerator.Tests
             Assert.Contains("Task<ProductDto> AddAsync(ProductDto model, Guid userId);", Read("Domains/Interfaces/IProducts.cs"));
             Assert.Contains("public interface ICacheProducts : IProducts", Read(CacheDomainFiles[0]));
             Assert.Contains("public class CacheProducts : ICacheProducts", Read(CacheDomainFiles[1]));
-            Assert.Contains(".ForMember(dest => dest.CreatedBy, opt => opt.Ignore())", ReadMe());
+            var readMe = ReadMe();
+            Assert.Contains(".ForMember(dest => dest.CreatedBy, opt => opt.Ignore())", readMe);
+            Assert.Contains("serviceCollection.AddScoped<ICacheProducts, CacheProducts>();", readMe);
+            Assert.Contains("public class ProductController : BaseController", readMe);
         }
 
         [Fact]

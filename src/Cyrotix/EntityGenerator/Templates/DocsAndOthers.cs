@@ -50,8 +50,8 @@ The follow steps can be taken with the generated files:
 ``` cs
     serviceCollection.AddScoped<I{baseSettings.EntityName}Repository, {baseSettings.EntityName}Repository>();
     serviceCollection.AddScoped<I{baseSettings.EntityName}Service, {baseSettings.EntityName}Service>();
-    serviceCollection.AddScoped<I{baseSettings.PluralizedEntityName}, {baseSettings.PluralizedEntityName}>();
-    serviceCollection.AddScoped<ICache{baseSettings.PluralizedEntityName}, Cache{baseSettings.PluralizedEntityName}>();
+    serviceCollection.AddScoped<I{baseSettings.PluralizedEntityName}, {baseSettings.PluralizedEntityName}>();{(!baseSettings.CacheDomain ? "" : $@"
+    serviceCollection.AddScoped<ICache{baseSettings.PluralizedEntityName}, Cache{baseSettings.PluralizedEntityName}>();")}
 ```
 
 5. Configure Automapper by adding the following:
@@ -202,7 +202,7 @@ If you have a dotnet core api project that inherits from the project being gener
 
 ``` cs
 [Route(""api/[controller]"")]
-public class {baseSettings.EntityName}Controller : Controller
+public class {baseSettings.EntityName}Controller : BaseController
 {{
     private readonly I{baseSettings.PluralizedEntityName} _{icLower};
 
@@ -213,7 +213,7 @@ public class {baseSettings.EntityName}Controller : Controller
     }}
 
     //[Authorize(""SomePolicy"")]
-    [HttpGet(""{ibLower}Id:guid"")]
+    [HttpGet(""{{{ibLower}Id:guid}}"")]
     public virtual async Task<IActionResult> GetAsync([FromRoute] Guid {ibLower}Id)
     {{
         var output = await _{icLower}.FindAsync({ibLower}Id);
@@ -266,7 +266,7 @@ You can use the following type model for the {baseSettings.EntityName}Dto:
 type {baseSettings.EntityName}Dto = {{
     {ibLower}Id: string
     name: string
-    enabled: bool
+    enabled: boolean
 }}
 ```
 
@@ -324,15 +324,15 @@ Put the following into the projects ./zustand/state.ts (BaseState might already 
 ``` ts
 export type BaseState<T> = {{
 	edit: boolean
-	items: Array<{baseSettings.EntityName}Dto>
-	item?: {baseSettings.EntityName}Dto
+	items: Array<T>
+	item?: T
 	loadingItems: boolean
 	loadingItem: boolean
 	savingItem: boolean
 	rulesExceptionDto?: CyrotixCmsRulesExceptionDto
 }}
 
-export type {baseSettings.EntityName}State : BaseState<{baseSettings.EntityName}Dto> = {{
+export type {baseSettings.EntityName}State = BaseState<{baseSettings.EntityName}Dto> & {{
 }}
 ```
 
@@ -372,6 +372,7 @@ const new{baseSettings.EntityName} = () => {{
 		loadingItem: false,
 		rulesExceptionDto: undefined,
 	}})
+	set(getNewState())
 }}
 
 const load{baseSettings.EntityName} = async ({ibLower}Id: string) => {{
@@ -381,11 +382,11 @@ const load{baseSettings.EntityName} = async ({ibLower}Id: string) => {{
 		(state): {baseSettings.EntityName}State => ({{
 			...state,
 			loadingItem: true,
-			{ibLower}: undefined,
+			item: undefined,
 		}}),
 	)
 
-	const response = await {baseSettings.EntityName}Service.get({ibLower}Id)
+	const response = await new {baseSettings.EntityName}Service().get({ibLower}Id)
 
 	if (!response.ok) {{
 		set(state => ({{
@@ -415,7 +416,7 @@ const get{baseSettings.PluralizedEntityName} = async () => {{
 		items: [],
 	}}))
 
-	const response = await {baseSettings.EntityName}Service.getAll()
+	const response = await new {baseSettings.EntityName}Service().getAll()
 
 	if (!response.ok) {{
 		set(state => ({{
@@ -428,7 +429,7 @@ const get{baseSettings.PluralizedEntityName} = async () => {{
 		set(state => ({{
 			...state,
 			loadingItems: false,
-			Items: response.data,
+			items: response.data,
 		}}))
 		return response.data
 	}}
@@ -442,7 +443,7 @@ const save{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.EntityN
 		savingItem: true,
 	}}))
 
-	const response = edit ? await {baseSettings.EntityName}Service.put({ibLower}Dto) : await {baseSettings.EntityName}Service.post({ibLower}Dto)
+	const response = edit ? await new {baseSettings.EntityName}Service().put({ibLower}Dto) : await new {baseSettings.EntityName}Service().post({ibLower}Dto)
 
 	if (response.ok) {{
 		set(state => ({{
@@ -474,7 +475,7 @@ const delete{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.Entit
 		savingItem: true,
 	}}))
 
-	const response = await {baseSettings.EntityName}Service.delete({ibLower}Dto)
+	const response = await new {baseSettings.EntityName}Service().delete({ibLower}Dto)
 
 	if (response.ok) {{
 		set(state => ({{
@@ -502,7 +503,7 @@ const reset{baseSettings.EntityName}State = () => {{
 	use{baseSettings.EntityName}Store.setState(Object.assign({{}}, initialState.{ibLower}), true)
 }}
 
-export const actions = {{,
+export const actions = {{
 	load{baseSettings.EntityName},
 	get{baseSettings.PluralizedEntityName},
 	new{baseSettings.EntityName},

@@ -12,51 +12,26 @@ namespace Cyrotix.EntityGenerator.Templates
             if (Helpers.TestPathAndAsk(fullPath))
             {
                 var template = Template.Parse(
-                    @"using Cyrotix.Core.Common.BusinessRules;
-using System;
-using System.ComponentModel.DataAnnotations;
+                    @"using {{entityNamespace}};
+using {{dtoNamespace}};
+using Riok.Mapperly.Abstractions;
 
 namespace {{namespaceName}}
 {
-    public class {{entityName}} {{baseClass}}
+    [Mapper(RequiredMappingStrategy = RequiredMappingStrategy.Target)]
+    internal static partial class {{entityName}}Mapper
     {
-        public Guid {{entityName}}Id { get; protected set; }
-        [Required]
-        [MaxLength(255)]
-        public string Name { get; protected set; }
-        public bool Enabled { get; protected set; }
-
-        protected {{entityName}}() {}
-
-        public {{entityName}}({{entityName}}Dto {{entityNameLowerCaseFirstChar}}Dto)
-        {
-            {{entityName}}Id = {{entityNameLowerCaseFirstChar}}Dto.{{entityName}}Id;
-            Name = {{entityNameLowerCaseFirstChar}}Dto.Name;
-            Enabled = {{entityNameLowerCaseFirstChar}}Dto.Enabled;
-        }
-
-        public void Generate{{entityName}}Id()
-        {
-            if ({{entityName}}Id == default)
-            {
-                {{entityName}}Id = Guid.NewGuid();
-            }
-        }
+        public static partial {{entityName}}Dto Mapperly{{entityName}}Dto(this {{entityName}} {{entityNameLowerCaseFirstChar}});
     }
 }");
 
                 var outputText = template.Render(new
                 {
-                    namespaceName = baseSettings.GetEntityNamespaceName(),
+                    namespaceName = baseSettings.GetEntityDataTransformationObjectsNamespaceName() + ".Extensions",
+                    entityNamespace = baseSettings.GetEntityNamespaceName(),
+                    dtoNamespace = baseSettings.GetEntityDataTransformationObjectsNamespaceName(),
                     entityName = baseSettings.EntityName,
-                    entityNameLowerCaseFirstChar = baseSettings.EntityName.FirstCharToLowerCase(),
-                    baseClass = (baseSettings.Auditable, baseSettings.TenantBased) switch
-                    {
-                        (true, true) => ": AuditableTenantIdBase<Guid>",
-                        (true, false) => ": Auditable<Guid>",
-                        (false, true) => ": TenantIdBase",
-                        _ => ""
-                    }
+                    entityNameLowerCaseFirstChar = baseSettings.EntityName.FirstCharToLowerCase()
                 }, member => member.Name);
 
                 var directoryToCheck = Path.GetDirectoryName(fullPath);
