@@ -1,15 +1,10 @@
-namespace Cyrotix.EntityGenerator.Templates { using System; 
+using System;
+using Scriban;
+using Scriban.Syntax;
+using Scriban.Runtime;
 
-
-
-
-using Scriban; 
-
-using Scriban.Syntax; 
-
-using Scriban.Runtime; 
-
-
+namespace Cyrotix.EntityGenerator.Templates
+{
     internal static class Repository
     {
         public static void GenerateTemplate(BaseSettings baseSettings)
