@@ -19,8 +19,8 @@ namespace Cyrotix.EntityGenerator.Templates
             var entityGeneratorGlobalDir = ".entity-generator";
             var entityGeneratorEntityDir = entityGeneratorGlobalDir + "/" + baseSettings.EntityName + "/" + baseSettings.RunDateTime.ToString("yyyy-MM-ddTHH_mm_ss");
 
-            var ibLower = Helpers.FirstCharToLowerCase(baseSettings.EntityName);
-            var icLower = Helpers.FirstCharToLowerCase(baseSettings.PluralizedEntityName);
+            var entityNameLowerCaseFirstChar = Helpers.FirstCharToLowerCase(baseSettings.EntityName);
+            var pluralizedEntityNameLowerCaseFirstChar = Helpers.FirstCharToLowerCase(baseSettings.PluralizedEntityName);
 
             if (!Directory.Exists(entityGeneratorEntityDir))
             {
@@ -204,19 +204,19 @@ If you have a dotnet core api project that inherits from the project being gener
 [Route(""api/[controller]"")]
 public class {baseSettings.EntityName}Controller : BaseController
 {{
-    private readonly I{baseSettings.PluralizedEntityName} _{icLower};
+    private readonly I{baseSettings.PluralizedEntityName} _{pluralizedEntityNameLowerCaseFirstChar};
 
     public {baseSettings.EntityName}Controller(
-        I{baseSettings.PluralizedEntityName} {icLower})
+        I{baseSettings.PluralizedEntityName} {pluralizedEntityNameLowerCaseFirstChar})
     {{
-        _{icLower} = {icLower};
+        _{pluralizedEntityNameLowerCaseFirstChar} = {pluralizedEntityNameLowerCaseFirstChar};
     }}
 
     //[Authorize(""SomePolicy"")]
-    [HttpGet(""{{{ibLower}Id:guid}}"")]
-    public virtual async Task<IActionResult> GetAsync([FromRoute] Guid {ibLower}Id)
+    [HttpGet(""{{{entityNameLowerCaseFirstChar}Id:guid}}"")]
+    public virtual async Task<IActionResult> GetAsync([FromRoute] Guid {entityNameLowerCaseFirstChar}Id)
     {{
-        var output = await _{icLower}.FindAsync({ibLower}Id);
+        var output = await _{pluralizedEntityNameLowerCaseFirstChar}.FindAsync({entityNameLowerCaseFirstChar}Id);
         if (output == null) return NotFound();
         return Ok(output);
     }}
@@ -225,31 +225,31 @@ public class {baseSettings.EntityName}Controller : BaseController
     [HttpGet()]
     public virtual async Task<IActionResult> GetAllAsync()
     {{
-        var output = await _{icLower}.GetAllAsync();
+        var output = await _{pluralizedEntityNameLowerCaseFirstChar}.GetAllAsync();
         return Ok(output);
     }}
 
     //[Authorize(""SomePolicy"")]
     [HttpPost()]
-    public virtual async Task<IActionResult> AddAsync([FromBody] {baseSettings.EntityName}Dto {ibLower}Dto)
+    public virtual async Task<IActionResult> AddAsync([FromBody] {baseSettings.EntityName}Dto {entityNameLowerCaseFirstChar}Dto)
     {{
-        var output = await _{icLower}.AddAsync({ibLower}Dto{(auditable ? ", GetCurrentUserId()" : "")});
+        var output = await _{pluralizedEntityNameLowerCaseFirstChar}.AddAsync({entityNameLowerCaseFirstChar}Dto{(auditable ? ", GetCurrentUserId()" : "")});
         return Ok(output);
     }}
 
     //[Authorize(""SomePolicy"")]
     [HttpPut()]
-    public virtual async Task<IActionResult> PutAsync([FromBody] {baseSettings.EntityName}Dto {ibLower}Dto)
+    public virtual async Task<IActionResult> PutAsync([FromBody] {baseSettings.EntityName}Dto {entityNameLowerCaseFirstChar}Dto)
     {{
-        var output = await _{icLower}.UpdateAsync({ibLower}Dto{(auditable ? ", GetCurrentUserId()" : "")});
+        var output = await _{pluralizedEntityNameLowerCaseFirstChar}.UpdateAsync({entityNameLowerCaseFirstChar}Dto{(auditable ? ", GetCurrentUserId()" : "")});
         return Ok(output);
     }}
 
     //[Authorize(""SomePolicy"")]
     [HttpDelete()]
-    public virtual async Task<IActionResult> DeleteAsync([FromBody] {baseSettings.EntityName}Dto {ibLower}Dto)
+    public virtual async Task<IActionResult> DeleteAsync([FromBody] {baseSettings.EntityName}Dto {entityNameLowerCaseFirstChar}Dto)
     {{
-        var output = await _{icLower}.DeleteAsync({ibLower}Dto);
+        var output = await _{pluralizedEntityNameLowerCaseFirstChar}.DeleteAsync({entityNameLowerCaseFirstChar}Dto);
         return Ok(output);
     }}
 }}
@@ -264,7 +264,7 @@ You can use the following type model for the {baseSettings.EntityName}Dto:
 
 ``` ts
 type {baseSettings.EntityName}Dto = {{
-    {ibLower}Id: string
+    {entityNameLowerCaseFirstChar}Id: string
     name: string
     enabled: boolean
 }}
@@ -292,8 +292,8 @@ export class BaseService<T extends baseType> {{
 		return HttpUtils.get(this.baseUrl)
 	}}
 
-	get = ({ibLower}Id: string): Promise<IFetchResult<T>> => {{
-		return HttpUtils.get(`${{this.baseUrl}}${{{ibLower}Id}}`)
+	get = ({entityNameLowerCaseFirstChar}Id: string): Promise<IFetchResult<T>> => {{
+		return HttpUtils.get(`${{this.baseUrl}}${{{entityNameLowerCaseFirstChar}Id}}`)
 	}}
 
 	post = (item: T): Promise<IFetchResult<T>> => {{
@@ -311,7 +311,7 @@ export class BaseService<T extends baseType> {{
 
 export class {baseSettings.EntityName}Service extends BaseService<{baseSettings.EntityName}Dto> {{
 	constructor() {{
-		super('/api/{ibLower}/')
+		super('/api/{entityNameLowerCaseFirstChar}/')
 	}}
 }}
 ```
@@ -338,7 +338,7 @@ export type {baseSettings.EntityName}State = BaseState<{baseSettings.EntityName}
 
 #### Store
 
-Put the following into the projects folder structure ./zustand/stores/{ibLower}/store.ts:
+Put the following into the projects folder structure ./zustand/stores/{entityNameLowerCaseFirstChar}/store.ts:
 
 ``` ts
 import {{ create }} from 'zustand'
@@ -349,7 +349,7 @@ import {{ CyrotixCmsRulesExceptionDto }} from '@cyrotix/store-core'
 const use{baseSettings.EntityName}Store = create(
 	// devtools(
 	immer<{baseSettings.EntityName}State>(() => ({{
-		...initialState.{ibLower},
+		...initialState.{entityNameLowerCaseFirstChar},
 	}})),
 	// 	{{ name: '{baseSettings.EntityName}Store' }},
 	// ),
@@ -365,7 +365,7 @@ const new{baseSettings.EntityName} = () => {{
 	const getNewState = () => ({{
 		edit: false,
 		item: {{
-			{ibLower}Id: newGuid,
+			{entityNameLowerCaseFirstChar}Id: newGuid,
 			name: '',
 			enabled: true
 		}},
@@ -375,7 +375,7 @@ const new{baseSettings.EntityName} = () => {{
 	set(getNewState())
 }}
 
-const load{baseSettings.EntityName} = async ({ibLower}Id: string) => {{
+const load{baseSettings.EntityName} = async ({entityNameLowerCaseFirstChar}Id: string) => {{
 	const set = use{baseSettings.EntityName}Store.setState
 
 	set(
@@ -386,7 +386,7 @@ const load{baseSettings.EntityName} = async ({ibLower}Id: string) => {{
 		}}),
 	)
 
-	const response = await new {baseSettings.EntityName}Service().get({ibLower}Id)
+	const response = await new {baseSettings.EntityName}Service().get({entityNameLowerCaseFirstChar}Id)
 
 	if (!response.ok) {{
 		set(state => ({{
@@ -435,7 +435,7 @@ const get{baseSettings.PluralizedEntityName} = async () => {{
 	}}
 }}
 
-const save{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.EntityName}Dto, edit: boolean) => {{
+const save{baseSettings.EntityName} = async ({entityNameLowerCaseFirstChar}Dto: {baseSettings.EntityName}Dto, edit: boolean) => {{
 	const set = use{baseSettings.EntityName}Store.setState
 
 	set(state => ({{
@@ -443,7 +443,7 @@ const save{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.EntityN
 		savingItem: true,
 	}}))
 
-	const response = edit ? await new {baseSettings.EntityName}Service().put({ibLower}Dto) : await new {baseSettings.EntityName}Service().post({ibLower}Dto)
+	const response = edit ? await new {baseSettings.EntityName}Service().put({entityNameLowerCaseFirstChar}Dto) : await new {baseSettings.EntityName}Service().post({entityNameLowerCaseFirstChar}Dto)
 
 	if (response.ok) {{
 		set(state => ({{
@@ -467,7 +467,7 @@ const save{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.EntityN
 	}}
 }}
 
-const delete{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.EntityName}Dto) => {{
+const delete{baseSettings.EntityName} = async ({entityNameLowerCaseFirstChar}Dto: {baseSettings.EntityName}Dto) => {{
 	const set = use{baseSettings.EntityName}Store.setState
 
 	set(state => ({{
@@ -475,7 +475,7 @@ const delete{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.Entit
 		savingItem: true,
 	}}))
 
-	const response = await new {baseSettings.EntityName}Service().delete({ibLower}Dto)
+	const response = await new {baseSettings.EntityName}Service().delete({entityNameLowerCaseFirstChar}Dto)
 
 	if (response.ok) {{
 		set(state => ({{
@@ -500,7 +500,7 @@ const delete{baseSettings.EntityName} = async ({ibLower}Dto: {baseSettings.Entit
 }}
 
 const reset{baseSettings.EntityName}State = () => {{
-	use{baseSettings.EntityName}Store.setState(Object.assign({{}}, initialState.{ibLower}), true)
+	use{baseSettings.EntityName}Store.setState(Object.assign({{}}, initialState.{entityNameLowerCaseFirstChar}), true)
 }}
 
 export const actions = {{
