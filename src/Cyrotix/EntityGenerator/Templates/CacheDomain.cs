@@ -13,9 +13,9 @@ namespace Cyrotix.EntityGenerator.Templates
             if (baseSettings.CacheDomain && Helpers.TestPathAndAsk(outputFilename))
             {
                 var templateText = @"using {{dtoNamespace}};
-using {{cacheDomainInterfaceNamespace}};
-using {{domainInterfaceNamespace}};
 using {{serviceInterfaceNamespace}};
+using {{domainInterfaceNamespace}};
+using {{cacheDomainInterfaceNamespace}};
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -97,9 +97,9 @@ namespace CyrotixCMS.BusinessLayer.CacheDomains
                 var template = Template.Parse(templateText);
 
                 var dtoNamespace = baseSettings.GetEntityNamespaceName();
-                var cacheDomainInterfaceNamespace = baseSettings.GetEntityServicesInterfaceNamespaceName();
+                var cacheDomainInterfaceNamespace = baseSettings.GetEntityCacheDomainInterfaceNamespaceName();
                 var domainInterfaceNamespace = baseSettings.GetEntityDomainInterfaceNamespaceName();
-                var serviceInterfaceNamespace = baseSettings.GetEntityCacheDomainInterfaceNamespaceName();
+                var serviceInterfaceNamespace = baseSettings.GetEntityServicesInterfaceNamespaceName();
                 var repositoryNamespace = baseSettings.GetEntityRepositoryNamespaceName();
                 var dataTransformationObjectsNamespace = baseSettings.GetEntityDataTransformationObjectsNamespaceName();
 
